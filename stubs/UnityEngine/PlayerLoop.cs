@@ -39,7 +39,7 @@ namespace UnityEngine
             if (Application.targetFrameRate > 0)
                 while (clock.Elapsed.TotalSeconds < Time.time + 1.0 / Application.targetFrameRate) Thread.Sleep(0);
             float now = (float)clock.Elapsed.TotalSeconds;
-            Time.deltaTime = Time.frameCount == 0 ? 0.02f : now - Time.time;
+            Time.deltaTime = now - Time.time;
             Time.time = now;
             if (Time.frameCount++ == 0)
             {

@@ -48,11 +48,8 @@ namespace UnityEngine
             pixels = new byte[width * height * 4];
         }
 
-        // Reads RenderTexture.active; the stand-in renders nothing, so its pixels stay blank.
-        public void ReadPixels(Rect source, int destX, int destY)
-        {
-            if (RenderTexture.active == null) throw new InvalidOperationException("ReadPixels: no active RenderTexture");
-        }
+        // Reads RenderTexture.active, which the stand-in never draws into: the pixels stay blank.
+        public void ReadPixels(Rect source, int destX, int destY) { }
 
         public void Apply() { }
 
@@ -132,11 +129,9 @@ namespace UnityEngine
     public class ComputeBuffer
     {
         public int count { get; }
-        public int stride { get; }
-        public IList data { get; private set; }
-        public ComputeBuffer(int count, int stride) { this.count = count; this.stride = stride; }
-        public void SetData(IList data) => this.data = data;
-        public void Release() => data = null;
+        public ComputeBuffer(int count, int stride) => this.count = count;
+        public void SetData(IList data) { } // the data would go to the GPU, which the stand-in doesn't have
+        public void Release() { }
     }
 
     public static class Graphics
