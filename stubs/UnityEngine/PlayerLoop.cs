@@ -30,6 +30,7 @@ namespace UnityEngine
             Application.targetFrameRate = -1;
             Input.Reset();
             Input.axes.Clear();
+            Input.mousePosition = new Vector3();
             clock.Restart();
         }
 
@@ -37,7 +38,7 @@ namespace UnityEngine
         public static List<string> Frame(Action events = null)
         {
             if (Application.targetFrameRate > 0)
-                while (clock.Elapsed.TotalSeconds < Time.time + 1.0 / Application.targetFrameRate) Thread.Sleep(0);
+                Thread.Sleep(TimeSpan.FromSeconds(Math.Max(0, Time.time + 1.0 / Application.targetFrameRate - clock.Elapsed.TotalSeconds)));
             float now = (float)clock.Elapsed.TotalSeconds;
             Time.deltaTime = now - Time.time;
             Time.time = now;
