@@ -60,10 +60,10 @@ namespace WaterWays
             impactPoints = new List<ImpactPoint>();
             for (int i = 0; i < max; i++)
             {
-                ImpactPoint impctPoint = new ImpactPoint();
-                impctPoint.position = impactPosition + Random.insideUnitCircle * spread;
-                impctPoint.radius = impactRadius + Random.Range(-sizeVariation, sizeVariation);
-                impactPoints.Add(impctPoint);
+                ImpactPoint impactPoint = new ImpactPoint();
+                impactPoint.position = impactPosition + Random.insideUnitCircle * spread;
+                impactPoint.radius = impactRadius + Random.Range(-sizeVariation, sizeVariation);
+                impactPoints.Add(impactPoint);
             }
 
             impactPointsBuffer = new ComputeBuffer(impactPoints.Count, 40);
