@@ -90,7 +90,7 @@ namespace WaterWays
         /// </summary>
         private Vector4 ComputeCalculateDimensions(List<ImpactPoint> pos)
         {
-            float minX = 1920, minY = 1080;
+            float minX = textureSizeX, minY = textureSizeY;
             float maxX = 0, maxY = 0;
 
             for (int i = 0; i < pos.Count; i++)

@@ -288,7 +288,7 @@ namespace WaterWays{
 
                 IslandCS.Dispatch(0, IslandColorMap.width / 8, IslandColorMap.height / 8, 1);
                 IslandCS.Dispatch(1, IslandColorMap.width / 8, IslandColorMap.height / 8, 1);
-                calculateDimensions = new Vector4(0,0,1920, 1080);
+                calculateDimensions = new Vector4(0,0,textureSizeX, textureSizeY);
                 RegenerateFoamMap();
             }
 
