@@ -101,7 +101,6 @@ namespace WaterWays{
             foamMaterial = new Material(Shader.Find("WaterWays/IslandFoam"));
             cloudsMaterial = new Material(Shader.Find("WaterWays/CloudsShader"));
             shadowStageMaterial = new Material(Shader.Find("Waterways/ShadowStage"));
-            Vector4 time = Shader.GetGlobalVector("_Time");
         }
 
         private void Start() {
